@@ -176,8 +176,8 @@ namespace EvvaZo.Speedy.Logic
 
         void SaveToLocal(ChannelType channelType, List<NoticeDetail> noticeDetails, string typeName)
         {
-            // Only major and statistic channels have their content shortened before storing.
-            if (channelType == ChannelType.major || channelType == ChannelType.statistic)
+            // Only the 飆股通知 and 百寶箱通知 channels have their content shortened before storing.
+            if (channelType == ChannelType.飆股通知 || channelType == ChannelType.百寶箱通知)
             {
                 noticeDetails.ForEach(noticeDetail => {
                     noticeDetail.Content = PruneResult(noticeDetail, channelType.GetResource());

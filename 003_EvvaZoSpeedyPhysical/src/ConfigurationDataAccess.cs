@@ -15,7 +15,7 @@ namespace EvvaZo.Speedy.Physical
     {
         public string BaseApiUrl => EvvaZoSpeedyConfig.Instance.BaseApiUrl;
 
-        public string BaseImageUrl => "https://img.evvazo.com";
+        public string BaseImageUrl => Environment.GetEnvironmentVariable("SPEEDY_IMAGE_URL") ?? "https://img.evvazo.com";
 
         public string FacebookClientId => "<FACEBOOK_APP_ID>";
 
@@ -47,7 +47,7 @@ namespace EvvaZo.Speedy.Physical
             {
                 var setting = database.GetCollection("Setting").FindById("UserKey");
 
-                return setting == null ? null : setting["Value"];
+                return setting == null ? null : setting["Value"].AsString;
             }
         }
 

@@ -12,7 +12,7 @@ namespace EvvaZo.Speedy.Physical
 
         public static readonly EvvaZoSpeedyConfig Instance = new EvvaZoSpeedyConfig();
 
-        public string BaseApiUrl => "https://www.evvazo.com";
+        public string BaseApiUrl => Environment.GetEnvironmentVariable("SPEEDY_API_URL") ?? "https://www.evvazo.com";
 
         /// <summary>
         /// The path is built on every read. Its file name must match the one deleted in

@@ -82,10 +82,10 @@ namespace EvvaZo.Speedy.Physical
 
                 if (before.HasValue)
                 {
-                    // Walks Time in descending order to take the newest limit items before before,
-                    // then reorders them ascending. Example: with limit 20, this gives the 20
-                    // latest older notices, oldest first.
-                    return collection.Find(Query.Where("Time", value => value.AsDateTime < before.Value, Query.Descending), 0, limit).OrderBy(x => x.Time).ToList();
+                    // Takes the newest limit items before before in descending Time order, then
+                    // reorders them ascending. Example: with limit 20, this gives the 20 latest
+                    // older notices, oldest first.
+                    return collection.Query().Where(x => x.Time < before.Value).OrderByDescending(x => x.Time).Limit(limit).ToList().OrderBy(x => x.Time).ToList();
                 }
 
                 if (after.HasValue)
@@ -114,7 +114,7 @@ namespace EvvaZo.Speedy.Physical
             {
                 var collection = database.GetCollection<NoticeDetail>(type);
 
-                collection.Delete(x => x.Time < before);
+                collection.DeleteMany(x => x.Time < before);
             }
         }
     }
