@@ -20,12 +20,12 @@ namespace EvvaZo.Speedy.Extensions
             = new ConfigurationService(new ConfigurationDataAccess());
 
         /// <summary>
-        /// Only Market channels get a base image URL, so only their messages load avatars from the
+        /// Only 社團通知 channels get a base image URL, so only their messages load avatars from the
         /// server.
         /// </summary>
         public static List<NoticeDetailViewModel> GenerateNoticeDetailViewModels(this List<NoticeDetail> me, NoticeChannelViewModel channel)
         {
-            var baseImageUrl = channel.Type == ChannelType.Market
+            var baseImageUrl = channel.Type == ChannelType.社團通知
                 ? ConfigurationService.GetBaseImageUrl().Value
                 : null;
 
@@ -39,8 +39,8 @@ namespace EvvaZo.Speedy.Extensions
             string baseImageUrl,
             ImageSource resourceImage)
         {
-            // Sponsor messages always show a fixed header in place of their own.
-            var header = channelType == ChannelType.Sponsor
+            // 好康通知 messages always show a fixed header in place of their own.
+            var header = channelType == ChannelType.好康通知
                 ? "速報好康報"
                 : me.Header;
 

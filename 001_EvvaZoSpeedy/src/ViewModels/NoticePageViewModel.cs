@@ -122,7 +122,7 @@ namespace EvvaZo.Speedy.ViewModels
                     message: "此帳號已在其他裝置登入，即將強制登出。",
                     cancel: "我知道了");
 
-                this.loginService.Logout(force: true);
+                this.loginService.Logout(forcibly: true);
 
                 // Assumes this page sits inside a navigation page inside a TabbedPage; the cast
                 // throws if that nesting changes.
@@ -140,7 +140,7 @@ namespace EvvaZo.Speedy.ViewModels
             await Task.Run(() => this.RefreshTokenIfNecessary());
 
             // With no network the service is asked for locally stored channels.
-            var activeChannels = await Task.Run(() => this.channelService.GetBy(useLocal: !isNetworkAvailable).Value);
+            var activeChannels = await Task.Run(() => this.channelService.GetBy(localOnly: !isNetworkAvailable).Value);
 
             foreach (var item in this.Channels)
             {
@@ -165,11 +165,11 @@ namespace EvvaZo.Speedy.ViewModels
         private static ObservableCollection<NoticeChannelViewModel> CreateChannels()
             => new ObservableCollection<NoticeChannelViewModel>
             {
-                new NoticeChannelViewModel(ChannelType.EvvaZo, "EvvaZo.Speedy.Resources.images.item-01.png"),
-                new NoticeChannelViewModel(ChannelType.Observer, "EvvaZo.Speedy.Resources.images.item-02.png"),
-                new NoticeChannelViewModel(ChannelType.Market, "EvvaZo.Speedy.Resources.images.item-03.png"),
-                new NoticeChannelViewModel(ChannelType.Class, "EvvaZo.Speedy.Resources.images.item-04.png"),
-                new NoticeChannelViewModel(ChannelType.Sponsor, "EvvaZo.Speedy.Resources.images.item-05.png")
+                new NoticeChannelViewModel(ChannelType.飆股通知, "EvvaZo.Speedy.Resources.images.item-01.png"),
+                new NoticeChannelViewModel(ChannelType.百寶箱通知, "EvvaZo.Speedy.Resources.images.item-02.png"),
+                new NoticeChannelViewModel(ChannelType.社團通知, "EvvaZo.Speedy.Resources.images.item-03.png"),
+                new NoticeChannelViewModel(ChannelType.停損停利通知, "EvvaZo.Speedy.Resources.images.item-04.png"),
+                new NoticeChannelViewModel(ChannelType.好康通知, "EvvaZo.Speedy.Resources.images.item-05.png")
             };
 
         /// <summary>
@@ -225,7 +225,7 @@ namespace EvvaZo.Speedy.ViewModels
             var deviceId = this.deviceService.DeviceId.Value;
             var memberKey = this.configurationService.GetUserKey().Value;
 
-            this.tokenService.Modify(token: firebaseToken, deviceId: deviceId, memberKey: memberKey);
+            this.tokenService.Modify(token: firebaseToken, deviceId: deviceId, key: memberKey);
 
             // The token is saved locally after Modify returns, whatever its result, so the same
             // token is not sent again on the next check.
@@ -236,7 +236,7 @@ namespace EvvaZo.Speedy.ViewModels
         {
             var isNetworkAvailable = this.deviceService.NetworkConnection.IsSuccess;
 
-            return await Task.Run(() => this.noticeService.CountBy(channel.Type, useLocal: !isNetworkAvailable).Value);
+            return await Task.Run(() => this.noticeService.CountBy(channel.Type, localOnly: !isNetworkAvailable).Value);
         }
 
         /// <summary>
@@ -253,14 +253,14 @@ namespace EvvaZo.Speedy.ViewModels
 
                 var serviceResult = await Task.Run(() => last == null
                     ? this.noticeService.GetUnreadsBy(channel.Type)
-                    : this.noticeService.GetBy(channel.Type, since: last.Time, before: null, useLocal: false));
+                    : this.noticeService.GetBy(channel.Type, after: last.Time, before: null, localOnly: false));
 
                 if (!serviceResult.Value.IsNullOrEmpty())
                 {
                     // Assumes the list is oldest first, so First().Time is the earliest fetched
                     // message and older ones are requested before it.
                     var previousServiceResult = serviceResult.Value.Count < Limit
-                        ? this.noticeService.GetBy(channel.Type, since: null, before: serviceResult.Value.First().Time, useLocal: false)
+                        ? this.noticeService.GetBy(channel.Type, after: null, before: serviceResult.Value.First().Time, localOnly: false)
                         : null;
 
                     if (
@@ -285,7 +285,7 @@ namespace EvvaZo.Speedy.ViewModels
 
             // Runs when offline or when nothing new came back: everything before now, from local
             // storage when offline.
-            return await Task.Run(() => this.noticeService.GetBy(channel.Type, since: null, before: DateTime.Now, useLocal: !isNetworkAvailable));
+            return await Task.Run(() => this.noticeService.GetBy(channel.Type, after: null, before: DateTime.Now, localOnly: !isNetworkAvailable));
         }
     }
 }

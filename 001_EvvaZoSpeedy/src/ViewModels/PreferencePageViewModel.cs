@@ -76,7 +76,7 @@ namespace EvvaZo.Speedy.ViewModels
         {
             var isNetworkAvailable = this.deviceService.NetworkConnection.IsSuccess;
 
-            var preferences = await Task.Run(() => this.preferenceService.GetBy(useLocal: !isNetworkAvailable).Value);
+            var preferences = await Task.Run(() => this.preferenceService.GetBy(localOnly: !isNetworkAvailable).Value);
 
             foreach (var item in this.Preferences)
             {
@@ -107,11 +107,11 @@ namespace EvvaZo.Speedy.ViewModels
 
         private static ObservableCollection<PreferenceViewModel> CreatePreferences() => new ObservableCollection<PreferenceViewModel>
         {
-            new PreferenceViewModel(ChannelType.EvvaZo, "EvvaZo.Speedy.Resources.images.item-01.png"),
-            new PreferenceViewModel(ChannelType.Observer, "EvvaZo.Speedy.Resources.images.item-02.png"),
-            new PreferenceViewModel(ChannelType.Market, "EvvaZo.Speedy.Resources.images.item-03.png"),
-            new PreferenceViewModel(ChannelType.Class, "EvvaZo.Speedy.Resources.images.item-04.png"),
-            new PreferenceViewModel(ChannelType.Sponsor, "EvvaZo.Speedy.Resources.images.item-05.png")
+            new PreferenceViewModel(ChannelType.飆股通知, "EvvaZo.Speedy.Resources.images.item-01.png"),
+            new PreferenceViewModel(ChannelType.百寶箱通知, "EvvaZo.Speedy.Resources.images.item-02.png"),
+            new PreferenceViewModel(ChannelType.社團通知, "EvvaZo.Speedy.Resources.images.item-03.png"),
+            new PreferenceViewModel(ChannelType.停損停利通知, "EvvaZo.Speedy.Resources.images.item-04.png"),
+            new PreferenceViewModel(ChannelType.好康通知, "EvvaZo.Speedy.Resources.images.item-05.png")
         };
 
         private ICommand CreateLogoutCommand()
@@ -140,7 +140,7 @@ namespace EvvaZo.Speedy.ViewModels
                             return;
                         }
 
-                        await Task.Run(() => this.loginService.Logout(force: false));
+                        await Task.Run(() => this.loginService.Logout(forcibly: false));
 
                         // Uses the same page nesting and login-page insertion as the forced logout
                         // on the notice page.
