@@ -73,10 +73,16 @@ namespace EvvaZo.Speedy.Behaviors
                 ? this.CommandParameter
                 : e.GetType().GetRuntimeProperty(this.EventArgsParameterPath).GetValue(e);
 
-            if (this.Command != null && this.Command.CanExecute(parameter))
+            // Runs after the change that raised the event is complete, so a two-way binding (such as
+            // a Switch's IsToggled) has already written the new value back to the source.
+            var command = this.Command;
+            Device.BeginInvokeOnMainThread(() =>
             {
-                this.Command.Execute(parameter);
-            }
+                if (command != null && command.CanExecute(parameter))
+                {
+                    command.Execute(parameter);
+                }
+            });
         }
     }
 }
