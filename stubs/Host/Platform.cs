@@ -96,7 +96,7 @@ namespace EvvaZo.Speedy.Host
         {
             get
             {
-                var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create), "device-id");
+                var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "device-id");
                 if (!File.Exists(path))
                 {
                     File.WriteAllText(path, Guid.NewGuid().ToString());

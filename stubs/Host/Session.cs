@@ -33,6 +33,8 @@ namespace EvvaZo.Speedy.Host
             this.input = input;
             this.output = output;
 
+            // The app keeps its databases in the documents folder, which a phone always has.
+            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
             SynchronizationContext.SetSynchronizationContext(mainLoop);
             Device.PlatformServices = new PlatformServices(mainLoop, uri => output.WriteLine($"open: {uri}"));
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
