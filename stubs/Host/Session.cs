@@ -84,6 +84,7 @@ namespace EvvaZo.Speedy.Host
 
         public void Execute(string line)
         {
+            var page = CurrentPage;
             var words = line.Trim().Split(' ', 3);
             var number = words.Length > 1 && int.TryParse(words[1], out var n) ? n : -1;
             switch (words[0])
@@ -98,7 +99,7 @@ namespace EvvaZo.Speedy.Host
                     tabs.CurrentPage = tabs.Children[number];
                     break;
                 case "back":
-                    var navigation = CurrentPage.Navigation;
+                    var navigation = page.Navigation;
                     if (navigation.NavigationStack.Count > 1)
                     {
                         navigation.PopAsync();
@@ -106,7 +107,7 @@ namespace EvvaZo.Speedy.Host
 
                     break;
                 case "open" when words.Length > 1:
-                    Open(line.Trim().Substring(5).Trim());
+                    Open(page, line.Trim().Substring(5).Trim());
                     break;
                 case "push" when words.Length > 1:
                     ClickAction.Set(words[1]);
@@ -127,9 +128,9 @@ namespace EvvaZo.Speedy.Host
         /// A WebView on the page goes to the address; without one, the address is the redirect
         /// that the app's URL scheme hands to the authenticator.
         /// </summary>
-        private void Open(string url)
+        private void Open(Page page, string url)
         {
-            var webView = Descendants(CurrentPage).OfType<WebView>().FirstOrDefault();
+            var webView = Descendants(page).OfType<WebView>().FirstOrDefault();
             if (webView == null)
             {
                 AuthenticationState.Authenticator?.OnPageLoading(new Uri(url));
