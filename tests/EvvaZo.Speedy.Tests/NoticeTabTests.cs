@@ -54,6 +54,7 @@ namespace EvvaZo.Speedy.Tests
             var middle = screen.IndexOf("盤中提醒");
             Assert.True(early >= 0 && early < middle && middle < screen.IndexOf("週末講座"));
             Assert.All(notices.QueryBy("Club", DateTime.Now, null, 10), x => Assert.True(x.IsRead));
+            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(SpeedyDb), "Images", "club-teacher.png")));
         }
 
         [Fact]
