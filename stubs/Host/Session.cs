@@ -26,8 +26,6 @@ namespace EvvaZo.Speedy.Host
 
         private readonly List<Action<string>> actions = new List<Action<string>>();
 
-        private TabbedPage tabs;
-
         public Session(TextReader input, TextWriter output)
         {
             this.input = input;
@@ -66,25 +64,28 @@ namespace EvvaZo.Speedy.Host
         /// <summary>
         /// The page that the person sees: the top of the navigation, inside the current tab.
         /// </summary>
-        public Page CurrentPage
-        {
-            get
-            {
-                var page = App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage;
-                tabs = null;
-                while (page is IPageContainer<Page> container)
-                {
-                    tabs = page as TabbedPage ?? tabs;
-                    page = container.CurrentPage;
-                }
+        public Page CurrentPage => PagePath().Last();
 
-                return page;
+        private TabbedPage Tabs => PagePath().OfType<TabbedPage>().LastOrDefault();
+
+        /// <summary>
+        /// The shown pages from the top one down to the page that the person sees.
+        /// </summary>
+        private IEnumerable<Page> PagePath()
+        {
+            var page = App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage;
+            yield return page;
+            while (page is IPageContainer<Page> container)
+            {
+                page = container.CurrentPage;
+                yield return page;
             }
         }
 
         public void Execute(string line)
         {
             var page = CurrentPage;
+            var tabs = Tabs;
             var words = line.Trim().Split(' ', 3);
             var number = words.Length > 1 && int.TryParse(words[1], out var n) ? n : -1;
             switch (words[0])
@@ -153,7 +154,11 @@ namespace EvvaZo.Speedy.Host
             {
                 try
                 {
-                    if (!mainLoop.RunUntilSettled(() => EnablePages() && alerts.Count > 0))
+                    if (!mainLoop.RunUntilSettled(() =>
+                    {
+                        EnablePages();
+                        return alerts.Count > 0;
+                    }))
                     {
                         output.WriteLine("(still busy)");
                         return;
@@ -180,17 +185,15 @@ namespace EvvaZo.Speedy.Host
         /// <summary>
         /// Pages on a phone are shown by the platform; only then do their alerts reach it.
         /// </summary>
-        private bool EnablePages()
+        private void EnablePages()
         {
             foreach (var page in Descendants(App).OfType<Page>().Concat(App.MainPage.Navigation.ModalStack))
             {
                 page.IsPlatformEnabled = true;
             }
-
-            return true;
         }
 
-        private static IEnumerable<Element> Descendants(Element element)
+        public static IEnumerable<Element> Descendants(Element element)
             => ((IElementController)element).LogicalChildren.SelectMany(x => new[] { x }.Concat(Descendants(x)));
 
         public string Render()
@@ -198,6 +201,7 @@ namespace EvvaZo.Speedy.Host
             var screen = new StringBuilder();
             actions.Clear();
             var page = CurrentPage;
+            var tabs = Tabs;
             if (tabs != null)
             {
                 screen.AppendLine("tabs: " + string.Join(" | ", tabs.Children.Select((x, i) => $"{(x == tabs.CurrentPage ? "*" : string.Empty)}{i} {x.Title}")));

@@ -134,7 +134,7 @@ namespace EvvaZo.Speedy.Tests
 
             void TapIn(string dialog, string handlerParameter, int nth = 0)
             {
-                var recognizer = Descendants(page.FindByName<Element>(dialog)).OfType<Image>()
+                var recognizer = Host.Session.Descendants(page.FindByName<Element>(dialog)).OfType<Image>()
                     .SelectMany(x => x.GestureRecognizers.OfType<TapGestureRecognizer>().Select(t => (Image: x, Tap: t)))
                     .Where(x => (string)x.Tap.CommandParameter == handlerParameter).ElementAt(nth);
                 recognizer.Tap.SendTapped(recognizer.Image);
@@ -170,8 +170,5 @@ namespace EvvaZo.Speedy.Tests
 
             Assert.True(((ContentPage)session.CurrentPage).FindByName<Image>("emptyIV").IsVisible);
         }
-
-        private static IEnumerable<Element> Descendants(Element element)
-            => ((IElementController)element).LogicalChildren.SelectMany(x => new[] { x }.Concat(Descendants(x)));
     }
 }
