@@ -122,7 +122,12 @@ namespace EvvaZo.Speedy.Logic
 
             IRestResponse response = restHelper.Get($"{resource}/count?key={userKey}");
 
-            // The body is read as a bare integer whatever the status code.
+            // A non-200 reply is a failure with the server's message; a 200 body is a bare integer.
+            if (response.StatusCode != System.Net.HttpStatusCode.OK)
+            {
+                return new ServiceResult<int> { IsFailure = true, Message = response.GetErrorMessage() };
+            }
+
             return ServiceResult<int>.Success(JsonConvert.DeserializeObject<int>(response.Content));
         }
 

@@ -107,6 +107,10 @@ namespace EvvaZo.Speedy.Tests
             Assert.Equal(new[] { "停利 2330", "停損 2454" }, older.Select(x => x.Title));
             Assert.All(older, x => Assert.False(x.IsRead));
             Assert.All(notices.GetBy(ChannelType.停損停利通知, DateTime.Now, null, true).Value, x => Assert.True(x.IsRead));
+
+            configuration.UpsertUserKey("not current");
+            var refused = new NoticeService(rest, configuration, new NoticeDetailDataAccess()).CountBy(ChannelType.社團通知);
+            Assert.Equal((true, "key is not current"), (refused.IsFailure, refused.Message));
         }
 
         [Fact]

@@ -42,7 +42,7 @@ namespace EvvaZo.Speedy.Helpers
         private static ImageSource DownloadAvatar(string url, string imagePath, string defaultPath)
         {
             // Blocks on .Result; calling this on the UI thread stalls it until the download ends.
-            var handler = new HttpClient();
+            using var handler = new HttpClient();
 
             try
             {
@@ -51,16 +51,16 @@ namespace EvvaZo.Speedy.Helpers
                     Directory.CreateDirectory(Path.GetDirectoryName(imagePath));
                 }
 
-                var result = handler.GetAsync(url).Result;
+                using var result = handler.GetAsync(url).Result;
 
                 if (result.StatusCode == HttpStatusCode.OK)
                 {
                     result.Content.ReadAsByteArrayAsync().Result.SaveAs(imagePath);
+
+                    return ImageSource.FromFile(imagePath);
                 }
 
-                // On a non-OK status no file is written, yet a file source for that path is still
-                // returned.
-                return ImageSource.FromFile(imagePath);
+                return ImageSource.FromResource(defaultPath);
             }
             catch
             {
