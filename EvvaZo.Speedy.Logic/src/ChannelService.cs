@@ -35,7 +35,7 @@ namespace EvvaZo.Speedy.Logic
 
         public ServiceResult<List<NoticeChannel>> GetBy(bool localOnly = false)
         {
-            var channelTypes = new List<NoticeChannel>();
+            var channels = new List<NoticeChannel>();
             if (localOnly)
             {
                 // Builds one entry per channel type from its newest cached notice. Types with
@@ -51,7 +51,7 @@ namespace EvvaZo.Speedy.Logic
                             Body = noticeDetail.Title,
                             UpdateTime = noticeDetail.Time
                         };
-                        channelTypes.Add(channel);
+                        channels.Add(channel);
                     }
                 }
             }
@@ -65,12 +65,12 @@ namespace EvvaZo.Speedy.Logic
 
                 // A non-200 reply still returns Success, but with a null value. Callers must check
                 // the value, not only IsSuccess.
-                channelTypes = response.StatusCode == System.Net.HttpStatusCode.OK ?
+                channels = response.StatusCode == System.Net.HttpStatusCode.OK ?
                     JsonConvert.DeserializeObject<List<NoticeChannel>>(response.Content) : null;
                 #endregion
             }
 
-            return ServiceResult<List<NoticeChannel>>.Success(channelTypes);
+            return ServiceResult<List<NoticeChannel>>.Success(channels);
         }
     }
 }

@@ -95,20 +95,18 @@ namespace EvvaZo.Speedy.Logic
             if (response.StatusCode != HttpStatusCode.OK && response.StatusCode != HttpStatusCode.NonAuthoritativeInformation)
             {
                 // Failures carry the HTTP status in Value1 along with the server's error message.
-                var errorValue = new ServiceResult<int, string>
+                return new ServiceResult<int, string>
                 {
                     IsFailure = true,
                     Message = response.GetErrorMessage(),
                     Value1 = (int)response.StatusCode
                 };
-
-                return errorValue;
             }
 
             // The template only fixes the shape for deserialization. Key comes from the response
             // body.
-            var @anonymous = new { Key = string.Empty };
-            var loginKeyValue = JsonConvert.DeserializeAnonymousType(response.Content, @anonymous);
+            var template = new { Key = string.Empty };
+            var loginKeyValue = JsonConvert.DeserializeAnonymousType(response.Content, template);
 
             return ServiceResult<int, string>.Success((int)response.StatusCode, loginKeyValue.Key);
         }

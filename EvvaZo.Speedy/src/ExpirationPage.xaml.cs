@@ -32,8 +32,8 @@ namespace EvvaZo.Speedy
             if (!string.IsNullOrEmpty(clickActionService.PeekValue().Value))
             {
                 // Assumes the grandparent is the TabbedPage; the cast throws otherwise.
-                var p = (TabbedPage)Parent.Parent;
-                p.CurrentPage = p.Children[0];
+                var tabbedPage = (TabbedPage)Parent.Parent;
+                tabbedPage.CurrentPage = tabbedPage.Children[0];
 
                 return;
             }

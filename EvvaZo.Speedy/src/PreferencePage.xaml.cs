@@ -29,8 +29,8 @@ namespace EvvaZo.Speedy
             // A pending click action belongs to the notice tab.
             if (!string.IsNullOrEmpty(clickActionService.PeekValue().Value))
             {
-                var p = (TabbedPage)Parent.Parent;
-                p.CurrentPage = p.Children[0];
+                var tabbedPage = (TabbedPage)Parent.Parent;
+                tabbedPage.CurrentPage = tabbedPage.Children[0];
 
                 return;
             }

@@ -42,7 +42,7 @@ namespace EvvaZo.Speedy.Helpers
         private static ImageSource DownloadAvatar(string url, string imagePath, string defaultPath)
         {
             // Blocks on .Result; calling this on the UI thread stalls it until the download ends.
-            using var handler = new HttpClient();
+            using var client = new HttpClient();
 
             try
             {
@@ -51,11 +51,11 @@ namespace EvvaZo.Speedy.Helpers
                     Directory.CreateDirectory(Path.GetDirectoryName(imagePath));
                 }
 
-                using var result = handler.GetAsync(url).Result;
+                using var response = client.GetAsync(url).Result;
 
-                if (result.StatusCode == HttpStatusCode.OK)
+                if (response.StatusCode == HttpStatusCode.OK)
                 {
-                    result.Content.ReadAsByteArrayAsync().Result.SaveAs(imagePath);
+                    response.Content.ReadAsByteArrayAsync().Result.SaveAs(imagePath);
 
                     return ImageSource.FromFile(imagePath);
                 }
